@@ -10,6 +10,8 @@ using System.ServiceProcess;
 using System.IO;
 using System.Reflection;
 
+[assembly: log4net.Config.XmlConfigurator()]
+
 namespace com.lorvatra.common.jobs.filestransfer
 {
 	/// <summary>
@@ -40,9 +42,9 @@ namespace com.lorvatra.common.jobs.filestransfer
 			InitializeComponent();
 
 			string jobLocation = this.GetType().Assembly.Location;
-			string jobsConfig = jobLocation.Substring(0,jobLocation.LastIndexOf("\\"));			
-			FileTransferApplicationMain.JOBS_CONFIG = jobsConfig + @"\JobsConfig.xml";			
-			SimpleJobLog.LOG_LOCATION = jobsConfig + @"\logs\";
+			string jobsConfig = Path.GetDirectoryName( jobLocation );
+			FileTransferApplicationMain.JOBS_CONFIG = Path.Combine( jobsConfig, "JobsConfig.xml" );
+			SimpleJobLog.LOG_LOCATION = Path.Combine( jobsConfig, "logs" ) + Path.DirectorySeparatorChar;
 			configureForm = new ConfigureForm();			
 			StartMenuItem_Click( null, null );
 		}		
@@ -239,8 +241,8 @@ namespace com.lorvatra.common.jobs.filestransfer
 		public static void createStartFile()
 		{
 			string jobLocation = Assembly.GetAssembly(typeof(AFTService)).Location; 	
-			string jobsConfig = jobLocation.Substring(0,jobLocation.LastIndexOf(@"\"));
-			string startFileLoc = jobsConfig + @"\AFTApp.start";
+			string jobsConfig = Path.GetDirectoryName( jobLocation );
+			string startFileLoc = Path.Combine( jobsConfig, "AFTApp.start" );
 			FileInfo fileInfo = new FileInfo( startFileLoc );
 			FileStream fs = fileInfo.Create();
 			fs.Close();
@@ -254,8 +256,8 @@ namespace com.lorvatra.common.jobs.filestransfer
 		private static void deleteStartFile()
 		{
 			string jobLocation = Assembly.GetAssembly(typeof(AFTService)).Location; 	
-			string jobsConfig = jobLocation.Substring(0,jobLocation.LastIndexOf(@"\"));
-			string startFileLoc = jobsConfig + @"\AFTApp.start";
+			string jobsConfig = Path.GetDirectoryName( jobLocation );
+			string startFileLoc = Path.Combine( jobsConfig, "AFTApp.start" );
 			FileInfo fileInfo = new FileInfo( startFileLoc );
 			fileInfo.Delete();
 			fileInfo = null;
