@@ -24,6 +24,7 @@ namespace com.lorvatra.common.jobs.filestransfer
 		private System.Windows.Forms.ContextMenu AFTContextMenu;
 		private System.Windows.Forms.MenuItem StartMenuItem;
 		private System.Windows.Forms.MenuItem StopMenuItem;
+		private System.Windows.Forms.MenuItem ConfigureMenuItem;
 		private System.Windows.Forms.MenuItem ExitMenuItem;
 		private System.ComponentModel.IContainer components;
 		private System.Windows.Forms.Form configureForm;
@@ -77,6 +78,7 @@ namespace com.lorvatra.common.jobs.filestransfer
 			this.AFTContextMenu = new System.Windows.Forms.ContextMenu();
 			this.StartMenuItem = new System.Windows.Forms.MenuItem();
 			this.StopMenuItem = new System.Windows.Forms.MenuItem();
+			this.ConfigureMenuItem = new System.Windows.Forms.MenuItem();
 			this.ExitMenuItem = new System.Windows.Forms.MenuItem();
 			// 
 			// AFTTrayIcon
@@ -91,6 +93,7 @@ namespace com.lorvatra.common.jobs.filestransfer
 			this.AFTContextMenu.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
             this.StartMenuItem,
             this.StopMenuItem,
+            this.ConfigureMenuItem,
             this.ExitMenuItem});
 			this.AFTContextMenu.Popup += new System.EventHandler(this.AFTContextMenu_Popup);
 			// 
@@ -111,9 +114,15 @@ namespace com.lorvatra.common.jobs.filestransfer
 			this.StopMenuItem.Text = "Stop";
 			this.StopMenuItem.Click += new System.EventHandler(this.StopMenuItem_Click);
 			// 
+			// ConfigureMenuItem
+			// 
+			this.ConfigureMenuItem.Index = 2;
+			this.ConfigureMenuItem.Text = "Configure";
+			this.ConfigureMenuItem.Click += new System.EventHandler(this.Configure_Click);
+			// 
 			// ExitMenuItem
 			// 
-			this.ExitMenuItem.Index = 2;
+			this.ExitMenuItem.Index = 3;
 			this.ExitMenuItem.Text = "Exit";
 			this.ExitMenuItem.Click += new System.EventHandler(this.ExitMenuItem_Click);
 			// 
@@ -176,6 +185,7 @@ namespace com.lorvatra.common.jobs.filestransfer
 			this.StopMenuItem_Click( sender, e );
 			deleteStartFile();
 			LogManager.Shutdown();
+			AFTTrayIcon.Visible = false;
 			System.Windows.Forms.Application.Exit();
 		}
 
