@@ -225,6 +225,8 @@ namespace com.lorvatra.common.jobs.filestransfer
 		
 		private void Configure_Click(object sender, System.EventArgs e)
 		{
+			if ( configureForm.IsDisposed )
+				configureForm = new ConfigureForm();
 			if ( !configureForm.Visible )
 				configureForm.Show();
 		}
