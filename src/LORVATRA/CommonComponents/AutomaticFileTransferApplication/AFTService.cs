@@ -42,10 +42,10 @@ namespace com.lorvatra.common.jobs.filestransfer
 			//
 			InitializeComponent();
 
-			string jobLocation = this.GetType().Assembly.Location;
-			string jobsConfig = Path.GetDirectoryName( jobLocation );
-			FileTransferApplicationMain.JOBS_CONFIG = Path.Combine( jobsConfig, "JobsConfig.xml" );
-			SimpleJobLog.LOG_LOCATION = Path.Combine( jobsConfig, "logs" ) + Path.DirectorySeparatorChar;
+			string applicationLocation = this.GetType().Assembly.Location;
+			string applicationFolder = Path.GetDirectoryName( applicationLocation );
+			FileTransferApplicationMain.JOBS_CONFIG = Path.Combine( applicationFolder, "JobsConfig.xml" );
+			SimpleJobLog.LOG_LOCATION = Path.Combine( applicationFolder, "logs" ) + Path.DirectorySeparatorChar;
 			configureForm = new ConfigureForm();			
 			StartMenuItem_Click( null, null );
 		}		
@@ -252,9 +252,9 @@ namespace com.lorvatra.common.jobs.filestransfer
 		/// </summary>
 		public static void createStartFile()
 		{
-			string jobLocation = Assembly.GetAssembly(typeof(AFTService)).Location; 	
-			string jobsConfig = Path.GetDirectoryName( jobLocation );
-			string startFileLoc = Path.Combine( jobsConfig, "AFTApp.start" );
+			string applicationLocation = Assembly.GetAssembly(typeof(AFTService)).Location; 	
+			string applicationFolder = Path.GetDirectoryName( applicationLocation );
+			string startFileLoc = Path.Combine( applicationFolder, "AFTApp.start" );
 			FileInfo fileInfo = new FileInfo( startFileLoc );
 			FileStream fs = fileInfo.Create();
 			fs.Close();
@@ -267,9 +267,9 @@ namespace com.lorvatra.common.jobs.filestransfer
 		/// </summary>
 		private static void deleteStartFile()
 		{
-			string jobLocation = Assembly.GetAssembly(typeof(AFTService)).Location; 	
-			string jobsConfig = Path.GetDirectoryName( jobLocation );
-			string startFileLoc = Path.Combine( jobsConfig, "AFTApp.start" );
+			string applicationLocation = Assembly.GetAssembly(typeof(AFTService)).Location; 	
+			string applicationFolder = Path.GetDirectoryName( applicationLocation );
+			string startFileLoc = Path.Combine( applicationFolder, "AFTApp.start" );
 			FileInfo fileInfo = new FileInfo( startFileLoc );
 			fileInfo.Delete();
 			fileInfo = null;
