@@ -209,13 +209,12 @@ namespace com.lorvatra.common.jobs.filestransfer
 				return;
 			}
 
-			bool createdMutex = true;			
 			//create a mutex to prevent the start of multiple AFT applications in the system.
 			//If another AFT app is running close this application.
 			bool ownsMutex = false;
-			mutex = new Mutex( createdMutex, "AFTMutex", out ownsMutex );
+			mutex = new Mutex( true, "AFTMutex", out ownsMutex );
 
-			if ( createdMutex && ownsMutex )
+			if ( ownsMutex )
 			{
 				Application.ThreadException += new System.Threading.ThreadExceptionEventHandler( Application_ThreadException );
 				createStartFile();
